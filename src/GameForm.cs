@@ -12,6 +12,8 @@ public class GameForm:Form{
  JavaScriptSerializer json=new JavaScriptSerializer();
  string dir=Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),"Veltarel","LastDiscipleBoard");
  static Color bg=Color.FromArgb(12,22,38),gold=Color.FromArgb(230,196,133);
+ // The side labels share these two fonts: a label disposed at a refresh does not dispose its font.
+ static Font titleFont=new Font("Georgia",15),textFont=new Font("Segoe UI",10);
  public GameForm(){ Text="The Last Disciple — Jonah Whitfield | Veltarel.example";Width=1440;Height=940;MinimumSize=new Size(1000,700);BackColor=bg;ForeColor=Color.White;Font=new Font("Segoe UI",10);
  try{Icon=Icon.ExtractAssociatedIcon(Application.ExecutablePath);}catch{}
  Directory.CreateDirectory(dir);
@@ -42,7 +44,7 @@ void AddButton(Control p,string text,Action action,bool enabled=true){
  Button b=new Button{Text=text,AutoSize=true,MinimumSize=new Size(80,40),BackColor=Color.FromArgb(31,47,69),ForeColor=Color.White,FlatStyle=FlatStyle.Flat,Enabled=enabled,Margin=new Padding(4)};
  b.Click+=delegate{action();};p.Controls.Add(b);
 }
-void Label(string t,bool title=false){side.Controls.Add(new Label{Text=t,Width=290,AutoSize=true,MaximumSize=new Size(290,0),ForeColor=title?gold:Color.White,Font=new Font(title?"Georgia":"Segoe UI",title?15:10),Margin=new Padding(4,7,4,7)});}
+void Label(string t,bool title=false){side.Controls.Add(new Label{Text=t,Width=290,AutoSize=true,MaximumSize=new Size(290,0),ForeColor=title?gold:Color.White,Font=title?titleFont:textFont,Margin=new Padding(4,7,4,7)});}
 /// <summary>
 /// Every game action goes through here. The state is checked after the action, and the screen
 /// refreshes and autosaves only if nothing threw.
