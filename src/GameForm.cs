@@ -22,7 +22,7 @@ public class GameForm:Form{
  try{s=json.Deserialize<State>(File.ReadAllText(Path.Combine(dir,"save.json")));Rules.Validate(s);}catch{s=Rules.Start((uint)Environment.TickCount);}
  FlowLayoutPanel top=new FlowLayoutPanel{Dock=DockStyle.Top,Height=58,Padding=new Padding(8),BackColor=bg};Controls.Add(top);
  AddButton(top,"New expedition",delegate{if(MessageBox.Show("Start over? Export a save first to keep this expedition.","New expedition",MessageBoxButtons.YesNo)==DialogResult.Yes){s=Rules.Start((uint)Environment.TickCount);RefreshGame();}});
- AddButton(top,"Rules",delegate{string p=Path.Combine(AppDomain.CurrentDomain.BaseDirectory,"RULES.txt");ShowText("Rules",File.ReadAllText(p));});
+ AddButton(top,"Rules",delegate{ShowText("Rules",File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,"RULES.txt")));});
  AddButton(top,"Save as…",delegate{using(SaveFileDialog d=new SaveFileDialog{Filter="Game save|*.json",FileName="Last-Disciple-Save.json"})if(d.ShowDialog()==DialogResult.OK)File.WriteAllText(d.FileName,json.Serialize(s));});
  // The 200000-byte cap is checked before the file is read. The loaded state replaces the current
  // game only after it passes validation, so a bad file leaves the running game untouched.
