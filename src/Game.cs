@@ -29,7 +29,7 @@ public static class Rules {
   /// same state always comes out in the same order.
   /// </summary>
   static void Shuffle(State s,List<int> a){for(int i=a.Count-1;i>0;i--){int j=Rand(s,i+1);int t=a[i];a[i]=a[j];a[j]=t;}}
-  public static State Start(uint seed){var s=new State{rng=seed};foreach(var n in Names)s.heroes.Add(new Hero{name=n});s.events=Enumerable.Range(0,12).ToList();Shuffle(s,s.events);Log(s,"The Starship Church sets out. Recover twelve sections and bring the whole Bible home.");return s;}
+  public static State Start(uint seed){var s=new State{rng=seed};foreach(var n in Names)s.heroes.Add(new Hero{name=n});s.events=Enumerable.Range(0,Titles.Length).ToList();Shuffle(s,s.events);Log(s,"The Starship Church sets out. Recover twelve sections and bring the whole Bible home.");return s;}
   static void Log(State s,string t){s.log.Add(t);if(s.log.Count>100)s.log.RemoveAt(0);}
   static void Need(State s,string p){if(s.phase!=p)throw new Exception("That action is not available now.");}
   /// <summary>
@@ -37,7 +37,7 @@ public static class Rules {
   /// every state change so that won and lost are detected. Winning is tested first, so restoring
   /// all twelve wins even if hope hit 0 in the same step.
   /// </summary>
-  static void Check(State s){s.hope=Math.Max(0,Math.Min(15,s.hope));s.supply=Math.Max(0,Math.Min(20,s.supply));s.pressure=Math.Max(0,s.pressure);if(s.restored.Count==12){s.phase="won";Log(s,"The Bible is whole. Together, you carry the Word to the ends of the universe.");}else if(s.hope==0||s.pressure>=18){s.phase="lost";Log(s,"The expedition must withdraw. The pages you saved keep hope alive.");}}
+  static void Check(State s){s.hope=Math.Max(0,Math.Min(15,s.hope));s.supply=Math.Max(0,Math.Min(20,s.supply));s.pressure=Math.Max(0,s.pressure);if(s.restored.Count==Sections.Length){s.phase="won";Log(s,"The Bible is whole. Together, you carry the Word to the ends of the universe.");}else if(s.hope==0||s.pressure>=18){s.phase="lost";Log(s,"The expedition must withdraw. The pages you saved keep hope alive.");}}
   /// <summary>
   /// Lys (active 3) gets +1 range. The boost from Help is spent on this roll and is reset to 0.
   /// </summary>
@@ -54,12 +54,12 @@ public static class Rules {
     if(k==1){s.supply+=2;Log(s,"Supply cache: +2 supplies.");}
     // The drawn ally is shown even when the hand is full and it is discarded; the limit of 6
     // matches Validate.
-    if(k==2){var a=Allies[Rand(s,5)];s.lastTitle=a;s.lastText=AllyText(a);if(s.hand.Count<6){s.hand.Add(a);Log(s,"An ally joins: "+a+".");}else Log(s,"Ally hand is full (6).");}
+    if(k==2){var a=Allies[Rand(s,Allies.Length)];s.lastTitle=a;s.lastText=AllyText(a);if(s.hand.Count<6){s.hand.Add(a);Log(s,"An ally joins: "+a+".");}else Log(s,"Ally hand is full (6).");}
     if(k==3){s.hope+= s.active==0?3:2;s.pressure--;Log(s,"Sanctuary: hope renewed; pressure -1.");}
     // Pressure changes from the event pass through a bonus when Sera is active: a positive delta
     // is reduced by 1 and a negative one applies in full. Example: for delta +2, Sera takes
     // max(0,2-1)+min(0,2)=1; for delta -2 it is max(0,-2)+min(0,-2)=-2.
-    if(k==4){if(s.events.Count==0){s.events=Enumerable.Range(0,12).ToList();Shuffle(s,s.events);}int e=s.events[0];s.events.RemoveAt(0);s.lastTitle=Titles[e];s.lastText=Texts[e];s.hope+=Delta[e,0];s.pressure+=Math.Max(0,Delta[e,1]-(s.active==2&&Delta[e,1]>0?1:0))+Math.Min(0,Delta[e,1]);s.supply+=Delta[e,2];Log(s,Titles[e]+": "+Texts[e]+(s.active==2&&Delta[e,1]>0?" Sera prevents 1 pressure.":""));}
+    if(k==4){if(s.events.Count==0){s.events=Enumerable.Range(0,Titles.Length).ToList();Shuffle(s,s.events);}int e=s.events[0];s.events.RemoveAt(0);s.lastTitle=Titles[e];s.lastText=Texts[e];s.hope+=Delta[e,0];s.pressure+=Math.Max(0,Delta[e,1]-(s.active==2&&Delta[e,1]>0?1:0))+Math.Min(0,Delta[e,1]);s.supply+=Delta[e,2];Log(s,Titles[e]+": "+Texts[e]+(s.active==2&&Delta[e,1]>0?" Sera prevents 1 pressure.":""));}
     Check(s);}
   /// <summary>
   /// Archive spaces are 0,6,...,30, so sec is 0..5. The second six sections (sec+6) unlock only
@@ -112,11 +112,11 @@ public class Board : Control
         using(Pen p=new Pen(Color.Goldenrod,1.5f)) using(Font f=new Font("Georgia",Math.Max(7,d/100))) using(var sf=new StringFormat{Alignment=StringAlignment.Center,LineAlignment=StringAlignment.Center}){var letters=new[]{"B","+","A","*","!","."};
         for(int i=0;i<36;i++){var p2=Pos(i);float r=d*.017f;var rr=new RectangleF(p2.X-r,p2.Y-r,2*r,2*r);g.FillEllipse(i%6==0?Brushes.DarkGoldenrod:Brushes.MidnightBlue,rr);g.DrawEllipse(p,rr);g.DrawString(letters[i%6],f,Brushes.White,rr,sf);}
         float[,] wp={{23,18},{75,18},{80,47},{76,74},{19,74},{16,47}};
-        for(int i=0;i<6;i++){float x=area.Left+d*wp[i,0]/100,y=area.Top+h*wp[i,1]/100;using(var b=new SolidBrush(Color.FromArgb(180,8,21,35)))g.FillRectangle(b,x-20,y-3,100,20);g.DrawString(Rules.Worlds[i].ToUpper(),f,Brushes.Wheat,x,y);}
-        for(int i=0;i<12;i++){var r=new RectangleF(area.Left+d*(.35f+i%4*.075f),area.Top+h*(.33f+i/4*.0933f),d*.072f,h*.087f);g.FillRectangle(S.restored.Contains(i)?Brushes.Wheat:S.found.Contains(i)?Brushes.DarkGoldenrod:Brushes.Black,r);g.DrawRectangle(p,r.X,r.Y,r.Width,r.Height);g.DrawString(Rules.Sections[i],f,S.restored.Contains(i)?Brushes.Black:Brushes.Wheat,r,sf);}
+        for(int i=0;i<Rules.Worlds.Length;i++){float x=area.Left+d*wp[i,0]/100,y=area.Top+h*wp[i,1]/100;using(var b=new SolidBrush(Color.FromArgb(180,8,21,35)))g.FillRectangle(b,x-20,y-3,100,20);g.DrawString(Rules.Worlds[i].ToUpper(),f,Brushes.Wheat,x,y);}
+        for(int i=0;i<Rules.Sections.Length;i++){var r=new RectangleF(area.Left+d*(.35f+i%4*.075f),area.Top+h*(.33f+i/4*.0933f),d*.072f,h*.087f);g.FillRectangle(S.restored.Contains(i)?Brushes.Wheat:S.found.Contains(i)?Brushes.DarkGoldenrod:Brushes.Black,r);g.DrawRectangle(p,r.X,r.Y,r.Width,r.Height);g.DrawString(Rules.Sections[i],f,S.restored.Contains(i)?Brushes.Black:Brushes.Wheat,r,sf);}
         // Heroes sharing a space are offset by how many earlier heroes stand on it, so none are
         // hidden.
-        for(int i=0;i<4;i++){var hero=S.heroes[i];var pt=Pos(hero.pos);int k=S.heroes.Take(i).Count(x=>x.pos==hero.pos);pt.X+=k*d*.017f;pt.Y-=k*h*.017f;float s=d*.055f,fh=s*1.5f;g.DrawImage(figs,new RectangleF(pt.X-s/2,pt.Y-fh*.88f,s,fh),new RectangleF(i*figs.Width/4f,0,figs.Width/4f,figs.Height),GraphicsUnit.Pixel);if(i==S.active)g.DrawEllipse(Pens.White,pt.X-s/3,pt.Y,s*.66f,5);}
+        for(int i=0;i<S.heroes.Count;i++){var hero=S.heroes[i];var pt=Pos(hero.pos);int k=S.heroes.Take(i).Count(x=>x.pos==hero.pos);pt.X+=k*d*.017f;pt.Y-=k*h*.017f;float s=d*.055f,fh=s*1.5f;g.DrawImage(figs,new RectangleF(pt.X-s/2,pt.Y-fh*.88f,s,fh),new RectangleF(i*figs.Width/4f,0,figs.Width/4f,figs.Height),GraphicsUnit.Pixel);if(i==S.active)g.DrawEllipse(Pens.White,pt.X-s/3,pt.Y,s*.66f,5);}
         }
     }
     /// <summary>

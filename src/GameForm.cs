@@ -68,13 +68,13 @@ void RefreshGame(){
  else{int section=Rules.Available(s);Label(section<0?"No section available here on this circuit.":Rules.Sections[section]+" — cost "+Rules.Cost(s,section)+" supplies",false);AddButton(side,"Recover section",delegate{Do(delegate{Rules.Recover(s);});},section>=0&&!(s.supply<Rules.Cost(s,section)));AddButton(side,"End turn",delegate{Do(delegate{Rules.End(s);});});Label("Help another companion: 1 supply, +2 next-roll movement.",false);
   // The index is copied into target so each button's handler keeps its own companion. Help stays
   // disabled after one use in the turn or when supplies are 0.
-  for(int i=0;i<4;i++)if(i!=s.active){int target=i;AddButton(side,"Help "+Rules.Names[i],delegate{Do(delegate{Rules.Help(s,target);});},!s.helped&&s.supply>0);}}
+  for(int i=0;i<Rules.Names.Length;i++)if(i!=s.active){int target=i;AddButton(side,"Help "+Rules.Names[i],delegate{Do(delegate{Rules.Help(s,target);});},!s.helped&&s.supply>0);}}
  Label("ALLIES",true);
  // The index is copied into n for the same capture reason. Guide can be played only while moving.
  for(int i=0;i<s.hand.Count;i++){int n=i;string c=s.hand[i];Label(c+" — "+Rules.AllyText(c),false);AddButton(side,"Play "+c,delegate{Do(delegate{Rules.Card(s,n);});},s.phase!="won"&&s.phase!="lost"&&(c!="Guide"||s.phase=="move"));}
  Label(s.lastTitle,true);Label(s.lastText,false);
  Label("YOUR COMPANIONS",true);
- for(int i=0;i<4;i++){Hero hero=s.heroes[i];Label(hero.name+" • "+Rules.Worlds[hero.pos/6]+" • circuit "+(hero.lap+1)+" • carrying "+hero.bag.Count+" • boost +"+hero.boost,false);}
+ for(int i=0;i<s.heroes.Count;i++){Hero hero=s.heroes[i];Label(hero.name+" • "+Rules.Worlds[hero.pos/6]+" • circuit "+(hero.lap+1)+" • carrying "+hero.bag.Count+" • boost +"+hero.boost,false);}
  side.ResumeLayout();
 }
 void ShowText(string title,string text){using(Form f=new Form{Text=title,Width=760,Height=700,StartPosition=FormStartPosition.CenterParent}){f.Controls.Add(new TextBox{Multiline=true,ReadOnly=true,ScrollBars=ScrollBars.Vertical,Dock=DockStyle.Fill,Text=text,Font=new Font("Segoe UI",11)});f.ShowDialog(this);}}
